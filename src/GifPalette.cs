@@ -29,10 +29,14 @@ namespace SealProcesser
                 byte index;
                 if (!colorIndex.TryGetValue(color.ToArgb(), out index))
                 {
-                    index = colors.Count < 256 ? (byte)colors.Count : Nearest(colors, color);
                     if (colors.Count < 256)
                     {
+                        index = (byte)colors.Count;
                         colors.Add(color);
+                    }
+                    else
+                    {
+                        index = Nearest(colors, color);
                     }
                     colorIndex.Add(color.ToArgb(), index);
                 }

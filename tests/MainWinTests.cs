@@ -12,6 +12,18 @@ namespace SealProcesser.Tests
         private static readonly Point TopLeft = new Point(100, 100);
         private static readonly Point BottomRight = new Point(500, 500);
 
+        /// <summary>
+        /// 载入页面，设置DPI 300和格式，点击黑框两角并处理
+        /// </summary>
+        private static void ProcessPage(MainWin win, int format)
+        {
+            win.InitImageByString(Host.MakePage());
+            win.DPI = 300;
+            win.Format = format;
+            Host.Select(win, TopLeft, BottomRight);
+            Host.Process(win);
+        }
+
         [Fact]
         public void LoadsPageAndRejectsMissingFile()
         {
@@ -60,11 +72,7 @@ namespace SealProcesser.Tests
         {
             Host.Run(win =>
             {
-                win.InitImageByString(Host.MakePage());
-                win.DPI = 300;
-                win.Format = format;
-                Host.Select(win, TopLeft, BottomRight);
-                Host.Process(win);
+                ProcessPage(win, format);
                 Assert.Equal(0, win.GetLastErrorCode());
 
                 string path = Path.Combine(Path.GetTempPath(), "seal-" + Guid.NewGuid() + (format == 0 ? ".gif" : ".png"));
@@ -95,11 +103,7 @@ namespace SealProcesser.Tests
         {
             Host.Run(win =>
             {
-                win.InitImageByString(Host.MakePage());
-                win.DPI = 300;
-                win.Format = 1;
-                Host.Select(win, TopLeft, BottomRight);
-                Host.Process(win);
+                ProcessPage(win, 1);
                 win.RotateResultImage();
                 using (Bitmap seal = new Bitmap(new MemoryStream(Convert.FromBase64String(win.ExportSealToBase64()))))
                 {
