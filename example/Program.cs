@@ -23,7 +23,7 @@ namespace SealProcesser
             MainWin seal = new MainWin();
             Form form = new Form { Text = "SealProcesser", AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Width = 400, Height = 32 };
-            seal.Top = 32;
+            seal.Top = buttons.Height;
             form.Controls.Add(seal);
             form.Controls.Add(buttons);
 
