@@ -307,7 +307,9 @@ namespace SealProcesser
             SetStyle(ControlStyles.UserPaint, true);
             SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             SetStyle(ControlStyles.DoubleBuffer, true);
+            SelectPanel.MouseWheel -= new MouseEventHandler(MainWin_MouseWheel);
             SelectPanel.MouseWheel += new MouseEventHandler(MainWin_MouseWheel);
+            this.MouseWheel -= new MouseEventHandler(MainWin_MouseWheel);
             this.MouseWheel += new MouseEventHandler(MainWin_MouseWheel);
             MessageLabel.Text = "";
             MessageLabel.Visible = true;
@@ -327,6 +329,20 @@ namespace SealProcesser
                 return ms.ToArray();
             }
 
+        }
+
+        /// <summary>
+        /// 印章输出路径：相对路径放在临时文件夹中，临时文件夹以外的路径抛出异常
+        /// </summary>
+        private string SavePath(string path)
+        {
+            string folder = Path.GetTempPath();
+            string fullPath = Path.GetFullPath(Path.Combine(folder, path));
+            if (!fullPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new ArgumentException(path);
+            }
+            return fullPath;
         }
 
         /// <summary>
@@ -428,10 +444,12 @@ namespace SealProcesser
         [ComVisible(true)]
         public bool InitSealImage()
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = "图片文件(*.jpg,*.gif,*.bmp,*.png)|*.jpg;*.gif;*.bmp;*.png";
-            openFileDialog.Multiselect = false;
-            return ((openFileDialog.ShowDialog() == DialogResult.OK) && InitImageByString(openFileDialog.FileName));
+            using (OpenFileDialog openFileDialog = new OpenFileDialog())
+            {
+                openFileDialog.Filter = "图片文件(*.jpg,*.gif,*.bmp,*.png)|*.jpg;*.gif;*.bmp;*.png";
+                openFileDialog.Multiselect = false;
+                return ((openFileDialog.ShowDialog() == DialogResult.OK) && InitImageByString(openFileDialog.FileName));
+            }
         }
 
         [ComVisible(true)]
@@ -439,8 +457,7 @@ namespace SealProcesser
         {
             if (path == "local")
             {
-                InitSealImage();
-                return true;
+                return InitSealImage();
             }
             try
             {
@@ -455,6 +472,7 @@ namespace SealProcesser
                     targetGrphics = SelectPanel.CreateGraphics();
                     controlGrphics = SelectPanel.CreateGraphics();
 
+                    this.MouseWheel -= new MouseEventHandler(MainWin_MouseWheel);
                     this.MouseWheel += new MouseEventHandler(MainWin_MouseWheel);
                     if (oriImageWidth >= oriImageHeight)
                     {
@@ -467,6 +485,7 @@ namespace SealProcesser
 
                     MessageLabel.Text = "请点击黑框左上角";
 
+                    Clear();
                     timer = new System.Windows.Forms.Timer();
                     timer.Interval = 16;
                     timer.Tick += new EventHandler(timer_Tick);
@@ -538,9 +557,6 @@ namespace SealProcesser
             }
             if (resultImage != null)
             {
-                int width = (int)((SealW / 2.54f) * dpi);
-                int height = (int)((SealH / 2.54f) * dpi);
-                resultImage = DealImg(resultImage, width, height, RgbToColor(sealColor), (byte)thresholdFilter, saturationFilter, luminanceFilter, dpi);
                 resultPictureBox.Image = resultImage;
                 resultPictureBox.Visible = true;
                 resultPictureBox.Refresh();
@@ -557,9 +573,10 @@ namespace SealProcesser
         {
             try
             {
-                Bitmap oriBitmap = (Bitmap)oriImage.Clone();
+                Bitmap oriBitmap = null;
                 this.Invoke(new MethodInvoker(delegate()
                 {
+                    oriBitmap = (Bitmap)oriImage.Clone();
                     DealProgressBar.Value = 20;
                 }));
                 Rectangle rect = TargetRectangle;
@@ -584,6 +601,7 @@ namespace SealProcesser
                     DealProgressBar.Value = 0;
                 }));
                 lastErrorCode = (int)ErrorCode.PRO_IMG_ERROR;
+                resultImage = null;
                 return;
             }
         }
@@ -635,7 +653,7 @@ namespace SealProcesser
                 {
                     try
                     {
-                        resultImage.Save(path, System.Drawing.Imaging.ImageFormat.Gif);
+                        resultImage.Save(SavePath(path), System.Drawing.Imaging.ImageFormat.Gif);
                         Byte[] res = imageToByteArray(resultImage, System.Drawing.Imaging.ImageFormat.Gif);
                         this.sealSize = res.Length;
                         return true;
@@ -651,7 +669,7 @@ namespace SealProcesser
                 {
                     try
                     {
-                        resultImage.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                        resultImage.Save(SavePath(path), System.Drawing.Imaging.ImageFormat.Png);
                         Byte[] res = imageToByteArray(resultImage, System.Drawing.Imaging.ImageFormat.Png);
                         this.sealSize = res.Length;
                         return true;
@@ -820,6 +838,7 @@ namespace SealProcesser
                 }
                 else
                 {
+                    canDeal = false;
                     beginP = e.Location;
                     endP = e.Location;
                     MessageLabel.Text = "请点击黑框右下角,尽量保证绿框和黑框重合";
@@ -927,6 +946,9 @@ namespace SealProcesser
                 }
                 //释放缓存
                 targetGrphics.Dispose();
+                mybrush.Dispose();
+                ft.Dispose();
+                pen.Dispose();
                 #endregion
             }
             catch { };

@@ -107,11 +107,19 @@ namespace SealProcesser.Tests
             float scale = Field<float>(win, "scale");
             topLeft = new Point((int)Math.Ceiling(topLeft.X * scale), (int)Math.Ceiling(topLeft.Y * scale));
             bottomRight = new Point((int)Math.Ceiling(bottomRight.X * scale), (int)Math.Ceiling(bottomRight.Y * scale));
-            Mouse(panel, "OnMouseDown", topLeft);
-            Mouse(panel, "OnMouseUp", topLeft);
+            Click(win, topLeft);
             Mouse(panel, "OnMouseMove", bottomRight);
-            Mouse(panel, "OnMouseDown", bottomRight);
-            Mouse(panel, "OnMouseUp", bottomRight);
+            Click(win, bottomRight);
+        }
+
+        /// <summary>
+        /// 在SelectPanel上的p处点击一次
+        /// </summary>
+        public static void Click(MainWin win, Point p)
+        {
+            Control panel = Field<Control>(win, "SelectPanel");
+            Mouse(panel, "OnMouseDown", p);
+            Mouse(panel, "OnMouseUp", p);
         }
 
         private static void Mouse(Control panel, string method, Point p)

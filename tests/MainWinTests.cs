@@ -13,13 +13,14 @@ namespace SealProcesser.Tests
         private static readonly Point BottomRight = new Point(500, 500);
 
         /// <summary>
-        /// 载入页面，设置DPI 300和格式，点击黑框两角并处理
+        /// 载入页面，设置DPI 300、格式和印章颜色，点击黑框两角并处理
         /// </summary>
-        private static void ProcessPage(MainWin win, int format)
+        private static void ProcessPage(MainWin win, int format, int sealColor = 0xFF0000)
         {
             win.InitImageByString(Host.MakePage());
             win.DPI = 300;
             win.Format = format;
+            win.SealColor = sealColor;
             Host.Select(win, TopLeft, BottomRight);
             Host.Process(win);
         }
@@ -47,6 +48,12 @@ namespace SealProcesser.Tests
                 win.ProcessSeal();
                 Assert.Equal(1, win.GetLastErrorCode());
                 win.DPI = 300;
+                win.ProcessSeal();
+                Assert.Equal(8, win.GetLastErrorCode());
+                win.InitImageByString(Host.MakePage());
+                win.DPI = 300;
+                Host.Select(win, TopLeft, BottomRight);
+                Host.Click(win, TopLeft);
                 win.ProcessSeal();
                 Assert.Equal(8, win.GetLastErrorCode());
             });
@@ -80,6 +87,10 @@ namespace SealProcesser.Tests
                 byte[] bytes = File.ReadAllBytes(path);
                 Assert.Equal(bytes.Length, win.getSealSize());
                 Assert.Equal(bytes, Convert.FromBase64String(win.ExportSealToBase64()));
+                string outside = Path.Combine(Path.GetTempPath(), "..", Path.GetFileName(path));
+                Assert.False(win.ExportSealToFile(outside));
+                Assert.Equal(7, win.GetLastErrorCode());
+                Assert.False(File.Exists(outside));
                 using (Bitmap seal = new Bitmap(path))
                 {
                     Assert.Equal(format == 0 ? ImageFormat.Gif : ImageFormat.Png, seal.RawFormat);
@@ -94,6 +105,19 @@ namespace SealProcesser.Tests
                             Assert.Equal(0, seal.GetPixel(p.X, p.Y).A);
                         }
                     }
+                }
+            });
+        }
+
+        [Fact]
+        public void ProcessesSealOnceInAnyColour()
+        {
+            Host.Run(win =>
+            {
+                ProcessPage(win, 0, 0x000000);
+                using (Bitmap seal = new Bitmap(new MemoryStream(Convert.FromBase64String(win.ExportSealToBase64()))))
+                {
+                    Assert.Equal(Color.Black.ToArgb(), seal.GetPixel(568, 324).ToArgb());
                 }
             });
         }
