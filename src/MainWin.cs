@@ -420,10 +420,10 @@ namespace SealProcesser
             get
             {
                 RectangleF rect = new RectangleF(this.beginP.X, this.beginP.Y, this.endP.X - this.beginP.X, this.endP.X - this.beginP.X);
-                rect.X = (float)rect.X / ((float)oriImageWidth * scale);
-                rect.Y = (float)rect.Y / ((float)oriImageHeight * scale);
-                rect.Width = (float)(endP.X - beginP.X) / ((float)oriImageWidth * scale);
-                rect.Height = (float)(endP.X - beginP.X) / ((float)oriImageHeight * scale);
+                rect.X = rect.X / (oriImageWidth * scale);
+                rect.Y = rect.Y / (oriImageHeight * scale);
+                rect.Width = (endP.X - beginP.X) / (oriImageWidth * scale);
+                rect.Height = (endP.X - beginP.X) / (oriImageHeight * scale);
                 return new Rectangle
                 {
                     X = (int)(rect.X * oriImageWidth),
@@ -476,11 +476,11 @@ namespace SealProcesser
                     this.MouseWheel += new MouseEventHandler(MainWin_MouseWheel);
                     if (oriImageWidth >= oriImageHeight)
                     {
-                        scale = (float)contentPanel.Width / (float)oriImageWidth;
+                        scale = (float)contentPanel.Width / oriImageWidth;
                     }
                     else
                     {
-                        scale = (float)contentPanel.Height / (float)oriImageHeight;
+                        scale = (float)contentPanel.Height / oriImageHeight;
                     }
 
                     MessageLabel.Text = "请点击黑框左上角";
@@ -904,7 +904,7 @@ namespace SealProcesser
                 #region Gdi绘图
                 bufferImage.Dispose();
                 //初始化BackBuffer
-                bufferImage = new Bitmap((int)((float)oriImage.Width * scale), (int)((float)oriImage.Height * scale));
+                bufferImage = new Bitmap((int)(oriImage.Width * scale), (int)(oriImage.Height * scale));
                 targetGrphics = Graphics.FromImage(bufferImage);
                 targetGrphics.Clear(Color.White);
                 // 使原图片的RectangleF等于放大后的RectangleF
