@@ -67,7 +67,6 @@ namespace SealProcesser
             NOSELCET_ERROR
         }
 
-        private delegate void UNNAME();
         #endregion
 
         #region COM接口安全性声明
@@ -221,8 +220,6 @@ namespace SealProcesser
         private Graphics controlGrphics;//控件对象
 
         private int sealColor = 0xFF0000;//印章颜色
-
-        private UNNAME un;//委托对象
 
         /// <summary>
         /// 刷新图片控件
@@ -929,7 +926,7 @@ namespace SealProcesser
                 //图片控件更新
                 if (isDispose == false)
                 {
-                    this.Invoke(un = new UNNAME(delegate
+                    this.Invoke(new MethodInvoker(delegate
                     {
                         try
                         {
@@ -941,7 +938,6 @@ namespace SealProcesser
                             }
                         }
                         catch { }
-                        ;
                     }));
                 }
                 //释放缓存
@@ -951,7 +947,7 @@ namespace SealProcesser
                 pen.Dispose();
                 #endregion
             }
-            catch { };
+            catch { }
         }
 
         #endregion
