@@ -197,7 +197,7 @@ namespace SealProcesser
         /// <summary>
         /// 上一个错误代码
         /// </summary>
-        private int lastErrorCode = 0;
+        private int lastErrorCode = (int)ErrorCode.NORMAL;
 
         /// <summary>
         /// 原始图像宽度
@@ -249,7 +249,7 @@ namespace SealProcesser
         /// <summary>
         /// 要生成的印章格式：图片-0 or Gif动画-1
         /// </summary>
-        private int format = 0;
+        private int format = (int)EXFormat.EX_GIF;
 
         /// <summary>
         /// 灰度阈值
@@ -279,7 +279,7 @@ namespace SealProcesser
         {
             this.statue = 0;
             this.dpi = -1;
-            this.format = 0;
+            this.format = (int)EXFormat.EX_GIF;
             this.isDrawRect = false;
             this.sealColor = 0xFF0000;
             this.thresholdFilter = 190;
@@ -296,7 +296,7 @@ namespace SealProcesser
             }
             resultImage = null;
             sealSize = 0;
-            lastErrorCode = 0;
+            lastErrorCode = (int)ErrorCode.NORMAL;
             resultPictureBox.Image = null;
             DealProgressBar.Value = 0;
             resultPictureBox.Visible = false;
