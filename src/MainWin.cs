@@ -182,7 +182,7 @@ namespace SealProcesser
         /// <summary>
         /// 应用程序当前状态
         /// </summary>
-        private int statue;
+        private int status;
 
         /// <summary>
         /// 原始图像
@@ -277,7 +277,7 @@ namespace SealProcesser
 
         private void InitParam()
         {
-            this.statue = 0;
+            this.status = 0;
             this.dpi = -1;
             this.format = (int)EXFormat.EX_GIF;
             this.isDrawRect = false;
@@ -462,7 +462,7 @@ namespace SealProcesser
                 oriImage = new Bitmap(path);
                 if (oriImage != null)
                 {
-                    statue = (int)APPStatu.AS_INITED_ORIIMAGE;
+                    status = (int)APPStatu.AS_INITED_ORIIMAGE;
                     oriImageWidth = oriImage.Width;
                     oriImageHeight = oriImage.Height;
 
