@@ -247,7 +247,7 @@ namespace SealProcesser
         private int dpi = -1;
 
         /// <summary>
-        /// 要生成的印章格式：图片-0 or Gif动画-1
+        /// 要生成的印章格式：GIF-0 or PNG-1（EXFormat）
         /// </summary>
         private int format = (int)EXFormat.EX_GIF;
 
