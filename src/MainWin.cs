@@ -469,8 +469,6 @@ namespace SealProcesser
                     targetGrphics = SelectPanel.CreateGraphics();
                     controlGrphics = SelectPanel.CreateGraphics();
 
-                    this.MouseWheel -= new MouseEventHandler(MainWin_MouseWheel);
-                    this.MouseWheel += new MouseEventHandler(MainWin_MouseWheel);
                     if (oriImageWidth >= oriImageHeight)
                     {
                         scale = (float)contentPanel.Width / oriImageWidth;
